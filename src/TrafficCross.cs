@@ -4,9 +4,7 @@ using ExtensityMethodLibrary;
 using FluffyUnderware.Curvy;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 using Random = UnityEngine.Random;
-using UnityEngine.Serialization;
 using System.Linq;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using FluffyUnderware.Curvy;
-using FluffyUnderware.Curvy.Generator;
 using UnityEngine;
 
 public class TrafficCrossPointInfo : MonoBehaviour

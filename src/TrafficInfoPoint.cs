@@ -40,9 +40,9 @@ public class TrafficInfoPoint : MonoBehaviour
     void Start()
     {
         // Needs a "CarCreatTrigger" layer in the project; the trigger collider is only added to
-        // creating exit points.
+        // creating entry points.
         gameObject.layer = LayerMask.NameToLayer("CarCreatTrigger");
-        if (!isIn && canCreat)
+        if (isIn && canCreat)
         {
             gameObject.AddComponent<SphereCollider>().isTrigger = true;
         }
