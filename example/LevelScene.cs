@@ -117,7 +117,7 @@ public static class LevelScene
 
         CurvySpline[] ab = TwoWay(j[0], j[1]), ab2 = TwoWay(j[0], j[1], new Vector3(100, 0, -100));
         CurvySpline[] bc = TwoWay(j[1], j[2]), cd = TwoWay(j[2], j[3]), ef = TwoWay(j[4], j[5]);
-        Arms(j[0], ab, ab2);
+        Arms(j[0], ab2, ab);
         Arms(j[1], ab, ab2, bc);
         Arms(j[2], bc, cd);
         Arms(j[3], cd);

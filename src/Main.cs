@@ -51,7 +51,7 @@ public class Main : MonoBehaviour
             levels.Add(new LevelData
             {
                 Time = int.Parse(f[1]), g1st = int.Parse(f[2]), g2st = int.Parse(f[3]), g3st = int.Parse(f[4]),
-                money = int.Parse(f[5]), exmoney = int.Parse(f[6]), isunlcok = i == 1
+                money = int.Parse(f[5]), exmoney = int.Parse(f[6])
             });
         }
     }

@@ -246,7 +246,6 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        public bool enabled = true;
     }
 
     public class MonoBehaviour : Behaviour
@@ -350,7 +349,7 @@ namespace UnityEngine
             global::AnalyticsEvent.events.Clear();
         }
 
-        static bool Active(MonoBehaviour b) => b.enabled && b.gameObject != null && b.gameObject.activeInHierarchy && !b.destroyed;
+        static bool Active(MonoBehaviour b) => !b.destroyed && b.gameObject.activeInHierarchy;
 
         static MonoBehaviour[] Behaviours() =>
             objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<MonoBehaviour>().ToArray();
@@ -370,7 +369,7 @@ namespace UnityEngine
                 b.awoken = true;
                 Call(b, "Awake");
             }
-            if (b.enabled && !b.destroyed) Call(b, "OnEnable");
+            if (!b.destroyed) Call(b, "OnEnable");
         }
 
         internal static void Call(object target, string name, object arg = null)

@@ -109,13 +109,15 @@ public class LevelTests
     [Fact]
     public void WinPaysStarsAboveTheBestAndTheTimeBonus()
     {
+        int rated = 0;
         foreach (int storedBest in new[] { 1, 3 })
         {
+            // The second play is a replay: the prefs of the first are kept.
             Host.Reset();
+            PlayerPrefs.SetInt("RatemeLevel1", rated);
             Begin();
             Main.LevelData data = Main.Sington().GetNowLevelData(1);
             data.nowStars = storedBest;
-            PlayerPrefs.SetInt("RatemeLevel1", storedBest == 3 ? 1 : 0);
             rule.finalPoint.SetActive(true);
             LevelScene.Touch(rule.finalPoint, rule);
             Host.Run(3.1f);
@@ -130,6 +132,7 @@ public class LevelTests
             Host.Run(2.5f);
             Assert.True(Shown("winOver"));
             Assert.Equal(storedBest == 1, Shown("RateOver"));
+            rated = PlayerPrefs.GetInt("RatemeLevel1");
         }
     }
 
