@@ -55,6 +55,7 @@ public static class Program
 
     static void Say(string seen)
     {
-        Console.WriteLine("[" + rule.uiCtrl.timeText.text + "] " + (rule.uiCtrl.infoText.text ?? "") + " " + seen);
+        string info = rule.uiCtrl.infoText.text;
+        Console.WriteLine("[" + rule.uiCtrl.timeText.text + "] " + (info == null ? "" : info + ": ") + seen);
     }
 }

@@ -24,8 +24,16 @@ public class MiniMap : MonoBehaviour
         single = this;
     }
 
+    /// <summary>
+    /// A point has one icon, on the map it was last added to.
+    /// </summary>
     public void AddPoint(MiniMapPoint point)
     {
+        if (point.inMiniMapUI != null)
+        {
+            Destroy(point.inMiniMapUI);
+        }
+
         points.Add(point);
         point.inMiniMapUI = AddIcon(point.name, point.transform.position).gameObject;
     }

@@ -28,8 +28,6 @@ public class TrafficNavigation : MonoBehaviour
     [System.Serializable]
     public class TargetNavigation
     {
-        public Transform target;
-        public List<TrafficCross> path;
         public MapNavigation mapNavigation = new MapNavigation();
     }
 
@@ -81,7 +79,7 @@ public class TrafficNavigation : MonoBehaviour
             return;
         }
 
-        TargetNavigation navigation = new TargetNavigation { target = to, path = path };
+        TargetNavigation navigation = new TargetNavigation();
         List<CurvySpline> roads = new List<CurvySpline> { startRoad };
         for (int i = 0; i + 1 < path.Count; i++)
         {

@@ -62,8 +62,10 @@ public class NavigationTests
         Assert.Equal(screen.transform, point.inMiniMapUI.transform.parent);
         Assert.Equal("(5.0, 3.0, 0.0)", point.inMiniMapUI.transform.localPosition.ToString());
 
+        GameObject screenIcon = point.inMiniMapUI;
         vehicleMap.SetActive(true);
         NotificationCenter.DefaultCenter.PostNotification(screen, "AddToAnotherMap");
+        Assert.True(screenIcon == null);
         Assert.Equal(vehicle, MiniMap.single);
         Assert.Equal(new[] { point }, vehicle.points);
         Assert.Equal(vehicle.transform, point.inMiniMapUI.transform.parent);
