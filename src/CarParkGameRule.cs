@@ -336,7 +336,7 @@ public class CarParkGameRule : MonoBehaviour
         uiCtrl.FreashGoodData(((GoodTriger)note.sender).totleGoods + "/" + ((GoodTriger)note.sender).goods.Length);
 
         // A one-second grace lets cargo be counted again before failing; ShowGoodLoseOver rechecks
-        // nowGoods and fails only if it is still zero.
+        // nowGoods and isFail and fails only if the cargo is still gone and nothing else failed.
         if (nowGoods == 0&&isFail==false)
         {
             Invoke("ShowGoodLoseOver", 1f);
@@ -345,7 +345,7 @@ public class CarParkGameRule : MonoBehaviour
 
     void ShowGoodLoseOver()
     {
-        if (nowGoods == 0)
+        if (nowGoods == 0 && isFail == false)
         {
             isFail = true;
             uiCtrl.ShowInfo("All the goods lost!");
@@ -717,11 +717,9 @@ public class CarParkGameRule : MonoBehaviour
     public void ChangeMusic()
     {
 
-        musicText.text = "MUSIC " + (musicNumber + 1);
-        
         musicNumber++;
         // Eleven presses cycle through ten music slots and then turn music off, stopping playlists
-        // and the car radio and lighting the music button again.
+        // and the car radio and lighting the music button again; the label then reads MUSIC 0.
         if (musicNumber == 11)
         {
             musicNumber = 0;
@@ -778,6 +776,7 @@ public class CarParkGameRule : MonoBehaviour
             }
         }
 
+        musicText.text = "MUSIC " + musicNumber;
     }
 
     public void OnFreeModeCheckPointEnter()
@@ -826,7 +825,11 @@ public class CarParkGameRule : MonoBehaviour
         followCamera.target = a.transform;
         followCamera.ChangeCameraByName("CarBack",true);
 
-        ShowOutSideOver();
+        if (isFail == false)
+        {
+            isFail = true;
+            ShowOutSideOver();
+        }
     }
 
     //in eventsystem button events

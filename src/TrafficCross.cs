@@ -335,6 +335,7 @@ public class TrafficCross : MonoBehaviour
         public List<TrafficCrossPointInfo> allPoints = new List<TrafficCrossPointInfo>();
 
         public List<TrafficCross> nextCrossList = new List<TrafficCross>();
+        public List<TrafficCross> preCrossList = new List<TrafficCross>();
         public List<TrafficCross> crossList = new List<TrafficCross>();
 
         public RoadDirection()
@@ -381,10 +382,11 @@ public class TrafficCross : MonoBehaviour
 
                 crossList.Clear();
                 nextCrossList.Clear();
+                preCrossList.Clear();
                 // In lanes start here, so the far end of their spline gives the next junctions;
-                // both calls feed crossList.
+                // out lanes end here, so the near end gives the previous ones; both calls feed crossList.
                 GetCrossList(lastControlPoint, pointInList, ref nextCrossList, ref crossList);
-                GetCrossList(firstControlPoint, pointOutList, ref crossList, ref crossList);
+                GetCrossList(firstControlPoint, pointOutList, ref preCrossList, ref crossList);
             }
 
 
@@ -403,7 +405,7 @@ public class TrafficCross : MonoBehaviour
 
         public bool IsPreCross(TrafficCross nextCross)
         {
-            return nextCrossList.Contains(nextCross);
+            return preCrossList.Contains(nextCross);
         }
 
         public List<CurvySpline> GetRoads()
@@ -558,8 +560,7 @@ public class TrafficCross : MonoBehaviour
 
 
         /// <summary>
-        /// Adds each junction once to each list; passing the same list twice, as for out lanes,
-        /// just fills crossList.
+        /// Adds each junction once to each list: the next or previous junctions, and crossList.
         /// </summary>
         static void GetCrossList(GetFirstOrLastPointFlag gettter, List<TrafficCrossPointInfo> list,
             ref List<TrafficCross> preOrNextCrossList, ref List<TrafficCross> totalCrossList)
