@@ -43,7 +43,7 @@ public class CarParkGameRule : MonoBehaviour
 
     float s3Time;
 
-    public BusObjects overrideLanvozaCamera;
+    public BusObjects busObjects;
 
     public bool lightMusicButton = true;
 
@@ -182,18 +182,18 @@ public class CarParkGameRule : MonoBehaviour
         }
 
 
-        GameObject a = (GameObject)Instantiate(Resources.Load("Bus/" + Main.Sington().GetUserData().nowcar));
-        userCar = a.GetComponent<RCCCarControllerV2>();
-        overrideLanvozaCamera = a.GetComponent<BusObjects>();
-        followCamera.target = a.transform;
+        GameObject car = (GameObject)Instantiate(Resources.Load("Bus/" + Main.Sington().GetUserData().nowcar));
+        userCar = car.GetComponent<RCCCarControllerV2>();
+        busObjects = car.GetComponent<BusObjects>();
+        followCamera.target = car.transform;
         // Counted after the level prefab is instantiated so its tagged mission points are
         // included; each BusPeopleGoInOver decrements it and zero reveals the final point.
         missionCount = GameObject.FindGameObjectsWithTag("MissionPoint").Length;
 
-        OverrideLanvozaCamera[] cuanmObj = a.GetComponents<OverrideLanvozaCamera>();
-        for (int i = 0; i < cuanmObj.Length; i++)
+        OverrideLanvozaCamera[] cameraOverrides = car.GetComponents<OverrideLanvozaCamera>();
+        for (int i = 0; i < cameraOverrides.Length; i++)
         {
-            cuanmObj[i].OverrideTargetData(followCamera);
+            cameraOverrides[i].OverrideTargetData(followCamera);
         }
 
         StartCoroutine(DetactTime());
@@ -483,8 +483,8 @@ public class CarParkGameRule : MonoBehaviour
     {
         if (userCar.gameObject.GetComponent<BusObjects>().outsideBusObject!=null)
         {
-            overrideLanvozaCamera.outsideBusObject.SetActive(true);
-            overrideLanvozaCamera.insideBusObject.SetActive(false);
+            busObjects.outsideBusObject.SetActive(true);
+            busObjects.insideBusObject.SetActive(false);
             UITween.ShowTween("BusInfoShow");
 
             ToogleUIMiniMap(true);
@@ -595,8 +595,8 @@ public class CarParkGameRule : MonoBehaviour
             Debug.Log("FristCamera");
             if (userCar.gameObject.GetComponent<BusObjects>().outsideBusObject != null)
             {
-                overrideLanvozaCamera.outsideBusObject.SetActive(false);
-                overrideLanvozaCamera.insideBusObject.SetActive(true);
+                busObjects.outsideBusObject.SetActive(false);
+                busObjects.insideBusObject.SetActive(true);
                 UITween.SetTweenHide("BusInfoShow");
 
                 ToogleUIMiniMap(false);
@@ -606,8 +606,8 @@ public class CarParkGameRule : MonoBehaviour
         {
             if (userCar.gameObject.GetComponent<BusObjects>().outsideBusObject != null)
             {
-                overrideLanvozaCamera.outsideBusObject.SetActive(true);
-                overrideLanvozaCamera.insideBusObject.SetActive(false);
+                busObjects.outsideBusObject.SetActive(true);
+                busObjects.insideBusObject.SetActive(false);
                 UITween.SetTweenTarget("BusInfoShow");
                 
             }
@@ -818,11 +818,11 @@ public class CarParkGameRule : MonoBehaviour
     {
         // A fixed empty object at the wreck's pose becomes the camera target so the camera stops
         // following the moving car.
-        GameObject a = new GameObject();
-        a.transform.position = userCar.transform.position;
-        a.transform.eulerAngles = userCar.transform.eulerAngles;
+        GameObject wreckTarget = new GameObject();
+        wreckTarget.transform.position = userCar.transform.position;
+        wreckTarget.transform.eulerAngles = userCar.transform.eulerAngles;
 
-        followCamera.target = a.transform;
+        followCamera.target = wreckTarget.transform;
         followCamera.ChangeCameraByName("CarBack",true);
 
         if (isFail == false)
@@ -878,10 +878,10 @@ public class CarParkGameRule : MonoBehaviour
     {
         Vector3 pos = Vector3.zero;
         float normalIndex = 0;
-        CurvySplineSegment aSetSegment = TrafficNavigation.GetNearstPoint(userCar.transform.position, out pos, out normalIndex);
-        CurvySpline aTarget = aSetSegment.Spline;
+        CurvySplineSegment nearestSegment = TrafficNavigation.GetNearstPoint(userCar.transform.position, out pos, out normalIndex);
+        CurvySpline nearestRoad = nearestSegment.Spline;
 
-        Quaternion v = Quaternion.LookRotation(aTarget.GetTangent(normalIndex));
+        Quaternion roadRotation = Quaternion.LookRotation(nearestRoad.GetTangent(normalIndex));
         userCar.GetComponent<Rigidbody>().velocity = Vector3.zero;
 
         // The car, and a trailer if set, are made kinematic while being moved onto the spline, so
@@ -901,7 +901,7 @@ public class CarParkGameRule : MonoBehaviour
         userCar.transform.position = new Vector3(pos.x, pos.y+0.5f, pos.z);
         Debug.LogError("stop");
 
-        userCar.transform.rotation =v;
+        userCar.transform.rotation =roadRotation;
 
         DOVirtual.DelayedCall(0.5f, () => {
             userCar.gameObject.GetComponent<Rigidbody>().isKinematic = false;
