@@ -723,7 +723,7 @@ public class CarParkGameRule : MonoBehaviour
         if (musicNumber == 11)
         {
             musicNumber = 0;
-            DarkTonic.MasterAudio.MasterAudio.StopAllPlaylists();
+            MasterAudio.StopAllPlaylists();
             UITween.ShowTween("MusicButon");
             lightMusicButton = true;
 
@@ -737,28 +737,28 @@ public class CarParkGameRule : MonoBehaviour
             {
                 if (PlayerPrefs.GetInt("WeatherIndex") == 1)
                 {
-                    DarkTonic.MasterAudio.MasterAudio.ChangePlaylistByName("night", true);
+                    MasterAudio.ChangePlaylistByName("night", true);
                 }
                 else
                 {
                     if (ModeInfo.GetSington().IsInXMode())
                     {
-                        DarkTonic.MasterAudio.MasterAudio.ChangePlaylistByName("XMode", true);
+                        MasterAudio.ChangePlaylistByName("XMode", true);
                     }
                     else
                     {
 
-                        DarkTonic.MasterAudio.MasterAudio.ChangePlaylistByName("InGame", true);
+                        MasterAudio.ChangePlaylistByName("InGame", true);
                     }
                     
                 }
             }
             else
             {
-                DarkTonic.MasterAudio.MasterAudio.ChangePlaylistByName("car9", true);
+                MasterAudio.ChangePlaylistByName("car9", true);
             }
 
-            DarkTonic.MasterAudio.MasterAudio.TriggerRandomPlaylistClip();
+            MasterAudio.TriggerRandomPlaylistClip();
 
             // The radio starts only on the first press after music was off, and only if the
             // persisted music volume is not zero.
@@ -767,7 +767,7 @@ public class CarParkGameRule : MonoBehaviour
                 UITween.HideTween("MusicButon");
                 lightMusicButton = false;
 
-                if (DarkTonic.MasterAudio.PersistentAudioSettings.MusicVolume != 0)
+                if (PersistentAudioSettings.MusicVolume != 0)
                 {
                     userCar.GetComponent<CarMachineCtrl>().radioui.StartPlay();
                 }
