@@ -407,8 +407,8 @@ public class CarParkGameRule : MonoBehaviour
         float nextTime =1f;
 
 
-        // A star is earned for each threshold the remaining time still exceeds. With g1st 60, g2st
-        // 40, g3st 20 and 50 seconds left, Star1 and Star2 show, giving 2 stars and nextTime 1.6.
+        // A star is earned for each threshold the remaining time still exceeds. With g1st 20, g2st
+        // 40, g3st 60 and 50 seconds left, Star1 and Star2 show, giving 2 stars and nextTime 1.6.
         if (time > Main.Sington().GetNowLevelData(Main.Sington().GetUserData().nowlevel).g1st)
         {
             nextTime += 0.3f;
