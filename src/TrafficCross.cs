@@ -365,8 +365,8 @@ public class TrafficCross : MonoBehaviour
 
         static GetFirstOrLastFlag firstFlagGetter = a => a.controlPoint.IsFirstControlPoint;
         static GetFirstOrLastFlag lastFlagGetter = a => a.controlPoint.IsLastControlPoint;
-        static GetFirstOrLastPointFlag firstControlPoint = a => a.Spline.FirstVisibleControlPoint;
-        static GetFirstOrLastPointFlag lastControlPoint = a => a.Spline.LastVisibleControlPoint;
+        static GetFirstOrLastPoint firstControlPoint = a => a.Spline.FirstVisibleControlPoint;
+        static GetFirstOrLastPoint lastControlPoint = a => a.Spline.LastVisibleControlPoint;
 
         public Vector3 RoadCenterPosition()
         {
@@ -534,18 +534,18 @@ public class TrafficCross : MonoBehaviour
             return false;
         }
 
-        public bool CheckDirectionErrors(bool requieInAndOut)
+        public bool CheckDirectionErrors(bool requireInAndOut)
         {
-            return (requieInAndOut && pointInList.Count != pointOutList.Count) || HasNullPoint() ||
+            return (requireInAndOut && pointInList.Count != pointOutList.Count) || HasNullPoint() ||
                    CheckFirstOrLastFlagError(firstFlagGetter, pointInList) ||
                    CheckFirstOrLastFlagError(lastFlagGetter, pointOutList);
         }
 
-        static bool CheckFirstOrLastFlagError(GetFirstOrLastFlag gettter, List<TrafficCrossPointInfo> list)
+        static bool CheckFirstOrLastFlagError(GetFirstOrLastFlag getter, List<TrafficCrossPointInfo> list)
         {
             for (int i = 0; i < list.Count; i++)
             {
-                if (!gettter(list[i]))
+                if (!getter(list[i]))
                 {
                     return true;
                 }
@@ -556,29 +556,29 @@ public class TrafficCross : MonoBehaviour
 
         public delegate bool GetFirstOrLastFlag(TrafficCrossPointInfo point);
 
-        public delegate CurvySplineSegment GetFirstOrLastPointFlag(CurvySplineSegment segment);
+        public delegate CurvySplineSegment GetFirstOrLastPoint(CurvySplineSegment segment);
 
 
         /// <summary>
         /// Adds each junction once to each list: the next or previous junctions, and crossList.
         /// </summary>
-        static void GetCrossList(GetFirstOrLastPointFlag gettter, List<TrafficCrossPointInfo> list,
+        static void GetCrossList(GetFirstOrLastPoint getter, List<TrafficCrossPointInfo> list,
             ref List<TrafficCross> preOrNextCrossList, ref List<TrafficCross> totalCrossList)
         {
             for (int i = 0; i < list.Count; i++)
             {
-                CurvySplineSegment point = gettter(list[i].controlPoint);
+                CurvySplineSegment point = getter(list[i].controlPoint);
                 // With clearflag false the point's next links stay; this may add or remove a
                 // TrafficCrossPointInfo on the segment.
-                TrafficCrossPointInfo val = TrafficCrossPointInfo.GetTrafficCrossPointInfo(point, false);
-                if (!preOrNextCrossList.Contains(val.targetTrafficCross))
+                TrafficCrossPointInfo pointInfo = TrafficCrossPointInfo.GetTrafficCrossPointInfo(point, false);
+                if (!preOrNextCrossList.Contains(pointInfo.targetTrafficCross))
                 {
-                    preOrNextCrossList.Add(val.targetTrafficCross);
+                    preOrNextCrossList.Add(pointInfo.targetTrafficCross);
                 }
 
-                if (!totalCrossList.Contains(val.targetTrafficCross))
+                if (!totalCrossList.Contains(pointInfo.targetTrafficCross))
                 {
-                    totalCrossList.Add(val.targetTrafficCross);
+                    totalCrossList.Add(pointInfo.targetTrafficCross);
                 }
             }
         }
