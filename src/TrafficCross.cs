@@ -144,8 +144,7 @@ public class TrafficCross : MonoBehaviour
     {
         // Both conditions are needed: the junction must be a neighbour and the road must be one of
         // that neighbour's roads.
-        bool result = connectCrossList.Contains(nextCross) && nextCross.ConnectedRoads(road);
-        return result;
+        return connectCrossList.Contains(nextCross) && nextCross.ConnectedRoads(road);
     }
 
     /// <summary>
@@ -310,7 +309,6 @@ public class TrafficCross : MonoBehaviour
         nextCrossList.Clear();
         connectCrossList.Clear();
         roads.Clear();
-        List<CurvySpline> points = new List<CurvySpline>();
         for (int i = 0; i < directions.Count; i++)
         {
             // Outside play mode the direction's cross lists are forced to refresh, so editor edits
@@ -594,8 +592,7 @@ public class TrafficCross : MonoBehaviour
     public static TrafficCross GetTrafficCross(CurvySpline road, bool pointInFlag)
     {
         var controlPoint = pointInFlag ? road.FirstVisibleControlPoint : road.LastVisibleControlPoint;
-        TrafficCrossPointInfo temp = TrafficCrossPointInfo.GetTrafficCrossPointInfo(controlPoint, false);
-        return temp.targetTrafficCross;
+        return TrafficCrossPointInfo.GetTrafficCrossPointInfo(controlPoint, false).targetTrafficCross;
     }
 
     public static Vector3 GetCenterPosition<T>(List<T> items) where T : Component
